@@ -669,6 +669,46 @@ namespace components
 			Application.Exit();
 		}
 
+		private void btnOpen_Click(object sender, System.EventArgs e) 
+		{
+			//if a port had been selected
+			if (listPorts.SelectedItem != null)
+			{
+				mySerialPort.PortName = listPorts.SelectedItem.ToString();
+				// A device that does not answer must not hang the form: ReadLine gives up after this.
+				mySerialPort.ReadTimeout = 500;
+
+				try
+				{
+					mySerialPort.Open();
+				}
+				catch (Exception ex)
+				{
+					MessageBox.Show("Could not open " + mySerialPort.PortName + ": " + ex.Message, "Error", MessageBoxButtons.OK);
+					return;
+				}
+
+				txtComStatus.Text = "COM Open";
+
+				//Enable what an open port needs
+				grpMode.Enabled = true;
+				btnClose.Enabled = true;
+				txtComStatus.Enabled = true;
+				txtXDisplay.Enabled = true;
+				txtYDisplay.Enabled = true;
+				listPorts.Enabled = false;
+				btnOpen.Enabled = false;
+
+				//and the controls of the checked mode
+				rbCMode_CheckedChanged(sender, e);
+			}
+			//show error message
+			else
+			{
+				MessageBox.Show("Please select a port", "Error", MessageBoxButtons.OK);
+			}
+		}
+
 		private void btnClose_Click(object sender, System.EventArgs e) 
 		{
 			mySerialPort.Close();
@@ -733,6 +773,25 @@ namespace components
 
 			}
 			
+		}
+
+		private void cmdCall_Click(object sender, System.EventArgs e)
+		{
+			AskAngles(txtEnterID.Text);
+
+			try
+			{
+				ReadAngles (ref xangle, ref yangle, ref x_angle_text, ref y_angle_text, error);
+			}
+			catch (TimeoutException)
+			{
+				MessageBox.Show("No answer from device " + txtEnterID.Text, "Error", MessageBoxButtons.OK);
+				return;
+			}
+
+			//the timer fires once and shows the angles
+			exitFlag = false;
+			myTimer.Start();
 		}
 
 		//The main control for sending/receiving strings and such ...
@@ -994,6 +1053,28 @@ namespace components
 			// ending.
 			mySerialPort.WriteLine(String.Format("{0}", callx));
 
+		}
+
+		private static void ReadAngles(ref ValueType xangle, ref ValueType yangle, ref string x_angle_text, ref string y_angle_text, int error)
+		{
+			//A reading is one line "<x>,<y>", e.g. "+12.34,-05.67"
+			string[] angles = mySerialPort.ReadLine().Trim().Split(',');
+			double x;
+			double y;
+
+			System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
+
+			//a line that isn't a reading leaves the angles as they were
+			if ((angles.Length == 2) && double.TryParse(angles[0], System.Globalization.NumberStyles.Float, invariant, out x)
+				&& double.TryParse(angles[1], System.Globalization.NumberStyles.Float, invariant, out y))
+			{
+				xangle = x;
+				yangle = y;
+
+				//formatted like the displays, so -5.67 shows as -05.67
+				x_angle_text = x.ToString("00.00", invariant);
+				y_angle_text = y.ToString("00.00", invariant);
+			}
 		}
 
 
