@@ -110,6 +110,9 @@ namespace components
 
 			listPorts.EndUpdate();
 
+			//Readings come in through DataReceived; registered once, as the port is shared
+			mySerialPort.DataReceived += new SerialDataReceivedEventHandler(DataReceived);
+
 
 			//Disable all buttons first
 			foreach (Control ctrls in this.Controls)
