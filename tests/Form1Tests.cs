@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -19,6 +20,9 @@ namespace LormeriaDemo.Tests
 	{
 		const string Port = "/dev/ttyUSB9";
 		readonly string angles = System.IO.Path.GetTempFileName();
+		static readonly MethodInfo raiseDataReceived = typeof(SerialPort).GetMethod("OnDataReceived", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(SerialDataReceivedEventArgs) }, null);
+		static readonly object chars = Activator.CreateInstance(typeof(SerialDataReceivedEventArgs), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { SerialData.Chars }, null);
+		readonly string folder = Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 		Process device;
 		Form1 form;
 
@@ -40,11 +44,13 @@ namespace LormeriaDemo.Tests
 		{
 			if (Form1.mySerialPort.IsOpen)
 				Form1.mySerialPort.Close();
+			Form1.mySerialPort.DataReceived -= (SerialDataReceivedEventHandler)Delegate.CreateDelegate(typeof(SerialDataReceivedEventHandler), form, "DataReceived");
 			form.Dispose();
 			device.Kill();
 			device.WaitForExit();
 			File.Delete(Port);
 			File.Delete(angles);
+			Directory.Delete(folder, true);
 		}
 
 		T Get<T>(string name) where T : Control
@@ -57,12 +63,17 @@ namespace LormeriaDemo.Tests
 			Get<Button>(name).PerformClick();
 		}
 
-		/// <summary>Pumps messages until the condition holds or three seconds pass.</summary>
-		void PumpUntil(Func<bool> condition)
+		/// <summary>
+		/// Pumps messages until the condition holds or the seconds pass, raising DataReceived while the port
+		/// has bytes to read, as the runtime does on Windows (and stubs/SerialEvents.cs here).
+		/// </summary>
+		void PumpUntil(Func<bool> condition, double seconds = 3)
 		{
-			DateTime deadline = DateTime.Now.AddSeconds(3);
+			DateTime deadline = DateTime.Now.AddSeconds(seconds);
 			while (!condition() && DateTime.Now < deadline)
 			{
+				if (Form1.mySerialPort.IsOpen && Form1.mySerialPort.BytesToRead > 0)
+					raiseDataReceived.Invoke(Form1.mySerialPort, new[] { chars });
 				Application.DoEvents();
 				Thread.Sleep(10);
 			}
@@ -93,6 +104,25 @@ namespace LormeriaDemo.Tests
 		{
 			Get<ListBox>("listPorts").SelectedItem = Port;
 			Click("btnOpen");
+		}
+
+		string[] LogRows()
+		{
+			string[] lines = File.ReadAllLines(Directory.GetFiles(folder, "LORMERIA Data *.csv").Single());
+			Assert.Equal("Time & Date, Interval (s), X-Angle, Y-Angle ", lines[0]);
+			return lines.Skip(1).ToArray();
+		}
+
+		void StartPolling(string xy)
+		{
+			Start("polling", xy);
+			Open();
+			Get<RadioButton>("rbPMode").PerformClick();
+		}
+
+		bool Shows(string x, string y)
+		{
+			return Get<TextBox>("txtXDisplay").Text == x && Get<TextBox>("txtYDisplay").Text == y;
 		}
 
 		void AssertClosedState()
@@ -149,11 +179,24 @@ namespace LormeriaDemo.Tests
 		}
 
 		[Fact]
-		public void ErrorsGiveAMessageAndTheFormGoesOn()
+		public void OpenAndGetAngleErrorsGiveAMessageAndTheFormGoesOn()
 		{
-			Start("command", "1 2");
-			Assert.Equal("Please select a port", ClickForMessage("btnOpen"));
-			AssertClosedState();
+			const string deadPort = "/dev/ttyUSB8";
+			Process.Start("ln", "-sfn /nonexistent " + deadPort).WaitForExit();
+			try
+			{
+				Start("command", "1 2");
+				Assert.Equal("Please select a port", ClickForMessage("btnOpen"));
+				AssertClosedState();
+
+				Get<ListBox>("listPorts").SelectedItem = deadPort;
+				Assert.StartsWith("Could not open " + deadPort, ClickForMessage("btnOpen"));
+				AssertClosedState();
+			}
+			finally
+			{
+				File.Delete(deadPort);
+			}
 
 			Open();
 			Get<TextBox>("txtEnterID").Text = "07";
@@ -161,8 +204,85 @@ namespace LormeriaDemo.Tests
 
 			Get<TextBox>("txtEnterID").Text = "00";
 			Click("cmdCall");
-			PumpUntil(() => Get<TextBox>("txtXDisplay").Text == "01.00");
-			Assert.Equal("02.00", Get<TextBox>("txtYDisplay").Text);
+			PumpUntil(() => Shows("01.00", "02.00"));
+			Assert.True(Shows("01.00", "02.00"));
+		}
+
+		[Fact]
+		public void PollingModeShowsTheStreamedAngles()
+		{
+			StartPolling("12.34 -5.67");
+			PumpUntil(() => Shows("12.34", "-05.67"));
+			Assert.True(Shows("12.34", "-05.67"));
+
+			File.WriteAllText(angles, "-1.5 33");
+			PumpUntil(() => Shows("-01.50", "33.00"));
+			Assert.True(Shows("-01.50", "33.00"));
+		}
+
+		[Fact]
+		public void LoggingWritesARowPerIntervalWithTheStreamedAngles()
+		{
+			StartPolling("12.34 -5.67");
+			PumpUntil(() => Shows("12.34", "-05.67"));
+			Get<TextBox>("txtLoggingPath").Text = folder;
+			Get<TextBox>("txtInterval").Text = "0.1";
+			Click("btnStart");
+			Assert.Equal("LORMERIA Demo  --  Logging Data", form.Text);
+			PumpUntil(() => false, 1);
+			Click("btnStop");
+			Assert.Equal("LORMERIA Demo", form.Text);
+
+			string[] rows = LogRows();
+			Assert.InRange(rows.Length, 3, 11);
+			Assert.All(rows, row => Assert.EndsWith(", 0.1, 12.34, -05.67", row));
+			PumpUntil(() => false, 0.5);
+			Assert.Equal(rows.Length, LogRows().Length);
+		}
+
+		[Fact]
+		public void LoggingOnlyOnChangeWritesARowWhenTheAnglesChange()
+		{
+			StartPolling("12.34 -5.67");
+			PumpUntil(() => Shows("12.34", "-05.67"));
+			Get<TextBox>("txtLoggingPath").Text = folder;
+			Get<CheckBox>("checkChange").Checked = true;
+			Click("btnStart");
+			PumpUntil(() => false, 1);
+			Assert.Single(LogRows());
+
+			File.WriteAllText(angles, "1 2");
+			PumpUntil(() => Shows("01.00", "02.00"));
+			PumpUntil(() => false, 0.5);
+			Click("btnStop");
+			string[] rows = LogRows();
+			Assert.Equal(2, rows.Length);
+			Assert.EndsWith(", 01.00, 02.00", rows[1]);
+		}
+
+		[Fact]
+		public void StartAndTheIntervalBoxRejectWhatIsMissingOrOutOfRange()
+		{
+			StartPolling("0 0");
+			Assert.Equal("Please specify a folder", ClickForMessage("btnStart"));
+			Get<TextBox>("txtLoggingPath").Text = folder;
+			foreach (string interval in new[] { "0", "soon" })
+			{
+				Get<TextBox>("txtInterval").Text = interval;
+				Assert.Equal("Please enter a valid interval", ClickForMessage("btnStart"));
+			}
+			Assert.Empty(Directory.GetFiles(folder));
+			Assert.Equal("LORMERIA Demo", form.Text);
+
+			// Enter applies an interval in range and restores the current one over one out of range.
+			TextBox box = Get<TextBox>("txtInterval");
+			MethodInfo keyPress = typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance);
+			foreach (string interval in new[] { "0.3", "1801" })
+			{
+				box.Text = interval;
+				keyPress.Invoke(box, new object[] { new KeyPressEventArgs((char)13) });
+			}
+			Assert.Equal("0.3", box.Text);
 		}
 	}
 }
