@@ -120,9 +120,12 @@ namespace LormeriaDemo.Tests
 			Get<RadioButton>("rbPMode").PerformClick();
 		}
 
-		bool Shows(string x, string y)
+		/// <summary>Pumps until the displays show the angles, then checks them.</summary>
+		void AssertShows(string x, string y)
 		{
-			return Get<TextBox>("txtXDisplay").Text == x && Get<TextBox>("txtYDisplay").Text == y;
+			Func<string[]> shown = () => new[] { Get<TextBox>("txtXDisplay").Text, Get<TextBox>("txtYDisplay").Text };
+			PumpUntil(() => shown().SequenceEqual(new[] { x, y }));
+			Assert.Equal(new[] { x, y }, shown());
 		}
 
 		void AssertClosedState()
@@ -167,15 +170,11 @@ namespace LormeriaDemo.Tests
 			Start("command", "12.34 -5.67");
 			Open();
 			Click("cmdCall");
-			PumpUntil(() => Get<TextBox>("txtXDisplay").Text == "12.34");
-			Assert.Equal("12.34", Get<TextBox>("txtXDisplay").Text);
-			Assert.Equal("-05.67", Get<TextBox>("txtYDisplay").Text);
+			AssertShows("12.34", "-05.67");
 
 			File.WriteAllText(angles, "-1.5 33");
 			Click("cmdCall");
-			PumpUntil(() => Get<TextBox>("txtXDisplay").Text == "-01.50");
-			Assert.Equal("-01.50", Get<TextBox>("txtXDisplay").Text);
-			Assert.Equal("33.00", Get<TextBox>("txtYDisplay").Text);
+			AssertShows("-01.50", "33.00");
 		}
 
 		[Fact]
@@ -204,27 +203,24 @@ namespace LormeriaDemo.Tests
 
 			Get<TextBox>("txtEnterID").Text = "00";
 			Click("cmdCall");
-			PumpUntil(() => Shows("01.00", "02.00"));
-			Assert.True(Shows("01.00", "02.00"));
+			AssertShows("01.00", "02.00");
 		}
 
 		[Fact]
 		public void PollingModeShowsTheStreamedAngles()
 		{
 			StartPolling("12.34 -5.67");
-			PumpUntil(() => Shows("12.34", "-05.67"));
-			Assert.True(Shows("12.34", "-05.67"));
+			AssertShows("12.34", "-05.67");
 
 			File.WriteAllText(angles, "-1.5 33");
-			PumpUntil(() => Shows("-01.50", "33.00"));
-			Assert.True(Shows("-01.50", "33.00"));
+			AssertShows("-01.50", "33.00");
 		}
 
 		[Fact]
 		public void LoggingWritesARowPerIntervalWithTheStreamedAngles()
 		{
 			StartPolling("12.34 -5.67");
-			PumpUntil(() => Shows("12.34", "-05.67"));
+			AssertShows("12.34", "-05.67");
 			Get<TextBox>("txtLoggingPath").Text = folder;
 			Get<TextBox>("txtInterval").Text = "0.1";
 			Click("btnStart");
@@ -244,7 +240,7 @@ namespace LormeriaDemo.Tests
 		public void LoggingOnlyOnChangeWritesARowWhenTheAnglesChange()
 		{
 			StartPolling("12.34 -5.67");
-			PumpUntil(() => Shows("12.34", "-05.67"));
+			AssertShows("12.34", "-05.67");
 			Get<TextBox>("txtLoggingPath").Text = folder;
 			Get<CheckBox>("checkChange").Checked = true;
 			Click("btnStart");
@@ -252,7 +248,7 @@ namespace LormeriaDemo.Tests
 			Assert.Single(LogRows());
 
 			File.WriteAllText(angles, "1 2");
-			PumpUntil(() => Shows("01.00", "02.00"));
+			AssertShows("01.00", "02.00");
 			PumpUntil(() => false, 0.5);
 			Click("btnStop");
 			string[] rows = LogRows();
