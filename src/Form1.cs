@@ -717,6 +717,9 @@ namespace components
 			mySerialPort.Close();
 			txtComStatus.Text = "COM Closed";
 
+			//logging stops with the port, as Stop would stop it
+			btnStop_Click(sender, e);
+
 			//Disable all buttons
 			foreach (Control ctrls in this.Controls)
 			{
@@ -960,7 +963,7 @@ namespace components
 			enter = "\n";
 
 			//Variable containing the data to be saved
-			data = timestamp + Interval.ToString() + comma + x_angle_text + comma + y_angle_text + enter;
+			data = timestamp + Interval.ToString(System.Globalization.CultureInfo.InvariantCulture) + comma + x_angle_text + comma + y_angle_text + enter;
 
 			if (checkChange.Checked == set)
 			{
