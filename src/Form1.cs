@@ -64,8 +64,8 @@ namespace components
 		private string x_angle_text;
 		private string y_angle_text;
 
-		private ValueType xangle;
-		private ValueType yangle;
+		private double xangle;
+		private double yangle;
 
 		private string FolderPath;
 		private string Path;
@@ -79,11 +79,8 @@ namespace components
 
 		public static SerialPort mySerialPort = new SerialPort();
 
-		/// <summary>
-		/// Boxed bools must be cast back to bool before they can be tested, as in LogTimer_Tick.
-		/// </summary>
-		private static ValueType exitFlag = true;
-		private static ValueType Logging = false;
+		private static bool exitFlag = true;
+		private static bool Logging = false;
 
 		public Form1()
 		{
@@ -993,7 +990,7 @@ namespace components
 			// ends only when btnStop_Click disables LogTimer.
 			Logging = true; // To let it loop
 
-			if ((bool)Logging)
+			if (Logging)
 			{
 				//loop start
 				LogTimer.Enabled = true;
@@ -1061,7 +1058,7 @@ namespace components
 
 		}
 
-		private static void ReadAngles(ref ValueType xangle, ref ValueType yangle, ref string x_angle_text, ref string y_angle_text, int error)
+		private static void ReadAngles(ref double xangle, ref double yangle, ref string x_angle_text, ref string y_angle_text, int error)
 		{
 			//A reading is one line "<x>,<y>", e.g. "+12.34,-05.67"
 			string[] angles = mySerialPort.ReadLine().Trim().Split(',');
