@@ -801,9 +801,7 @@ namespace components
 		private void DataReceived(object sender, SerialDataReceivedEventArgs e)
 		{
 
-			bool set = true;
-
-			if (rbPMode.Checked == set)
+			if (rbPMode.Checked)
 			{
 				// As a SerialDataReceivedEventHandler this runs on a SerialPort worker thread, so
 				// results stay in fields and timer_Tick copies them to the text boxes on the UI
@@ -815,8 +813,6 @@ namespace components
 
 		public void timer_Tick (object sender, System.EventArgs e)
 		{
-			bool state = true;
-
 			// In polling mode the timer re-arms itself every 40 ms. In command mode it fires once
 			// and stays stopped.
 			myTimer.Stop();
@@ -824,7 +820,7 @@ namespace components
 			txtXDisplay.Text = x_angle_text;
 			txtYDisplay.Text = y_angle_text;
 			
-			if (rbPMode.Checked == state)
+			if (rbPMode.Checked)
 			{
 				//If in "polling" mode, ask for buffer data aggressively
 				myTimer.Enabled = true;
@@ -938,7 +934,6 @@ namespace components
 		private void LogTimer_Tick(object sender, System.EventArgs e)
 		{
 			//perform the time sensitive code in here
-			bool set = true;
 
 			// Stopping first and re-enabling at the end restarts the count after the file write,
 			// so the real period is the interval plus the handler's run time.
@@ -962,14 +957,14 @@ namespace components
 			//Variable containing the data to be saved
 			data = timestamp + Interval.ToString(System.Globalization.CultureInfo.InvariantCulture) + comma + x_angle_text + comma + y_angle_text + enter;
 
-			if (checkChange.Checked == set)
+			if (checkChange.Checked)
 			{
 				//A new entry is written if the angle changed
 				datacheck = x_angle_text + y_angle_text;
 
 				// Both angle texts are joined and compared as one string, so a row is written only
 				// when the joined text differs from the last row written.
-				if (datacheck.Equals(datalast) != set)
+				if (!datacheck.Equals(datalast))
 				{
 					//Save data to Excel
 					System.IO.File.AppendAllText(Path, data);
