@@ -91,17 +91,13 @@ namespace components
 
 			listPorts.BeginUpdate();
 
-			int i = 0;
-
 			//Use the SerialPort class's static GetPortNames method to retrieve the 
 			//names of all available serial ports. This line returns a string[].
 			string[] strPortName = SerialPort.GetPortNames();
 
 			foreach (string str in strPortName)
 			{
-				listPorts.Items.Add(string.Format("{0}", str));
-
-				i++;
+				listPorts.Items.Add(str);
 			}
 
 
@@ -1044,12 +1040,9 @@ namespace components
 		private static void AskAngles(string ID) 
 		{	
 			//To Ask for angles after recording control codes
-			string callx;
-			callx = "CALL" + ID;
-			
 			// WriteLine appends SerialPort.NewLine, so ID "00" sends "CALL00" followed by the line
 			// ending.
-			mySerialPort.WriteLine(String.Format("{0}", callx));
+			mySerialPort.WriteLine("CALL" + ID);
 
 		}
 
