@@ -1004,7 +1004,7 @@ namespace components
 		private void txtInterval_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
 		{
 			//Enter key pressed in textbox
-			if (e.KeyChar == (char)13)
+			if (e.KeyChar == (char)Keys.Enter)
 			{
 				// The value is applied only on Enter. An out-of-range entry restores the text from
 				// the current interval, so 500 ms shows as 0.5.
