@@ -889,17 +889,11 @@ namespace components
 					datacheck = "";
 
 					//Text file to save data
-					string time;
-					string FullPath;
-					
-					FullPath = @"\LORMERIA Data ";
 					// "-" stands in for "/" and ":", which Windows file names cannot hold. Two
 					// starts within the same second give the same name, and WriteAllText
 					// overwrites that file.
-					time = DateTime.Now.ToString("dd-MM-yyyy H-mm-ss");
-					string extension = ".csv";
-					FullPath = FolderPath + FullPath + time;
-					FullPath += extension;
+					string time = DateTime.Now.ToString("dd-MM-yyyy H-mm-ss");
+					string FullPath = FolderPath + @"\LORMERIA Data " + time + ".csv";
 
 					Path = FullPath;	//Very important to separate this
 
@@ -944,14 +938,8 @@ namespace components
 			// as 0.5.
 			Interval = LogTimer.Interval / 1000.0;//convert to sec
 
-			string comma;
-			comma = ", ";
-
-			string enter;
-			enter = "\n";
-
 			//Variable containing the data to be saved
-			data = timestamp + Interval.ToString(System.Globalization.CultureInfo.InvariantCulture) + comma + x_angle_text + comma + y_angle_text + enter;
+			data = timestamp + Interval.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + x_angle_text + ", " + y_angle_text + "\n";
 
 			if (checkChange.Checked)
 			{
